@@ -58,4 +58,74 @@ public class WindowTests
             Assert.Contains(order.OrderDeliviry.ToString(), texts);
         }
     }
+
+    static T Named<T>(Window window, string name) where T : Control => window.FindControl<T>(name)!;
+
+    static void Remove(int id)
+    {
+        using var context = new DemoBicycleContext();
+        context.OrderProducts.Where(x => x.OrderId == id).ExecuteDelete();
+        context.Orders.Where(x => x.Id == id).ExecuteDelete();
+    }
+
+    [AvaloniaFact]
+    public void CreateSavesTheOrderWithItsLinesAndListsIt()
+    {
+        var menu = ShowMenu();
+        Click(menu, "Создать");
+        var window = (OrderWindow)menu.OwnedWindows.Single();
+        var today = DateOnly.FromDateTime(DateTime.Now);
+        Assert.Equal(today, DateOnly.FromDateTime(Named<DatePicker>(window, "OrderDatePicker").SelectedDate!.Value.DateTime));
+        Assert.Equal(today, DateOnly.FromDateTime(Named<DatePicker>(window, "DeliveryDatePicker").SelectedDate!.Value.DateTime));
+
+        Named<ComboBox>(window, "AdressComboBox").SelectedIndex = 1;
+        Named<ComboBox>(window, "UserComboBox").SelectedIndex = 1;
+        Named<ComboBox>(window, "OrderTypeComboBox").SelectedIndex = 0;
+        Named<TextBox>(window, "CodeTextBox").Text = "9001";
+        Named<ComboBox>(window, "ProductComboBox").SelectedIndex = 0;
+        Click(window, "+");
+        Named<ComboBox>(window, "ProductComboBox").SelectedIndex = 2;
+        Click(window, "+");
+        window.GetVisualDescendants().OfType<NumericUpDown>().First().Value = 4;
+        Click(window, "-", 1);
+        Click(window, "Создать");
+
+        var saved = new DemoBicycleContext().Orders.Include(x => x.OrderProducts).Single(x => x.Code == 9001);
+        try
+        {
+            Assert.False(window.IsVisible);
+            Assert.Equal((today, today, 2, 2, 1), (saved.OrderDate, saved.OrderDeliviry, saved.AdressId, saved.UserId, saved.OrderTypeId));
+            var line = Assert.Single(saved.OrderProducts);
+            Assert.Equal((1, 4), (line.ProductId, line.Amount));
+            Assert.Contains(Listed(menu), x => x.Id == saved.Id);
+        }
+        finally
+        {
+            Remove(saved.Id);
+        }
+    }
+
+    [AvaloniaFact]
+    public void PlusAddsOnlyAChosenProductOnceAndCloseSavesNothing()
+    {
+        var count = new DemoBicycleContext().Orders.Count();
+        var menu = ShowMenu();
+        Click(menu, "Создать");
+        var window = menu.OwnedWindows.Single();
+        var lines = Named<ListBox>(window, "ProductsListBox");
+
+        Click(window, "+");
+        Assert.Equal(0, lines.ItemCount);
+        Named<ComboBox>(window, "ProductComboBox").SelectedIndex = 0;
+        Click(window, "+");
+        Named<ComboBox>(window, "ProductComboBox").SelectedIndex = 0;
+        Click(window, "+");
+        Assert.Equal(1, lines.ItemCount);
+
+        Click(window, "Удалить");
+        Click(menu, "Создать");
+        Click(menu.OwnedWindows.Single(), "Выйти");
+        Assert.Empty(menu.OwnedWindows);
+        Assert.Equal(count, new DemoBicycleContext().Orders.Count());
+    }
 }
