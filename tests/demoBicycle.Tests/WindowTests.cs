@@ -33,12 +33,17 @@ public class WindowTests
         return menu;
     }
 
-    static void Click(Window window, string content, int index = 0)
+    static void Click(Button button)
     {
-        window.GetVisualDescendants().OfType<Button>().Where(b => b.Content as string == content).ElementAt(index)
-            .RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        button.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
         Dispatcher.UIThread.RunJobs();
     }
+
+    static void Click(Window window, string content) => Click(window.GetVisualDescendants().OfType<Button>().First(b => b.Content as string == content));
+
+    // The control of type T (exactly, so not a NumericUpDown's RepeatButton) in the line of the product.
+    static T InLine<T>(Window window, int productId) where T : Control
+        => window.GetVisualDescendants().OfType<T>().First(c => c.GetType() == typeof(T) && c.DataContext is OrderProduct line && line.ProductId == productId);
 
     static List<string?> Texts(Window window) => window.GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text).ToList();
 
@@ -60,6 +65,25 @@ public class WindowTests
     }
 
     static T Named<T>(Window window, string name) where T : Control => window.FindControl<T>(name)!;
+
+    static int MakeOrder(params (int Product, int Amount)[] lines)
+    {
+        using var context = new DemoBicycleContext();
+        var order = new Order { OrderDate = new DateOnly(2026, 1, 2), OrderDeliviry = new DateOnly(2026, 1, 9), AdressId = 2, UserId = 1, Code = 7000, OrderTypeId = 2 };
+        foreach (var line in lines)
+            order.OrderProducts.Add(new OrderProduct { ProductId = line.Product, Amount = line.Amount });
+        context.Orders.Add(order);
+        context.SaveChanges();
+        return order.Id;
+    }
+
+    static OrderWindow Open(MenuWindow menu, int id)
+    {
+        menu.GetVisualDescendants().OfType<Border>().First(b => b.DataContext is Order order && order.Id == id)
+            .RaiseEvent(new TappedEventArgs(InputElement.DoubleTappedEvent, null!));
+        Dispatcher.UIThread.RunJobs();
+        return (OrderWindow)menu.OwnedWindows.Single();
+    }
 
     static void Remove(int id)
     {
@@ -86,8 +110,8 @@ public class WindowTests
         Click(window, "+");
         Named<ComboBox>(window, "ProductComboBox").SelectedIndex = 2;
         Click(window, "+");
-        window.GetVisualDescendants().OfType<NumericUpDown>().First().Value = 4;
-        Click(window, "-", 1);
+        InLine<NumericUpDown>(window, 1).Value = 4;
+        Click(InLine<Button>(window, 3));
         Click(window, "Создать");
 
         var saved = new DemoBicycleContext().Orders.Include(x => x.OrderProducts).Single(x => x.Code == 9001);
@@ -127,5 +151,57 @@ public class WindowTests
         Click(menu.OwnedWindows.Single(), "Выйти");
         Assert.Empty(menu.OwnedWindows);
         Assert.Equal(count, new DemoBicycleContext().Orders.Count());
+    }
+
+    [AvaloniaFact]
+    public void EditSavesTheChangesAndExactlyTheLinesShown()
+    {
+        var id = MakeOrder((1, 1), (2, 2));
+        try
+        {
+            var menu = ShowMenu();
+            var window = Open(menu, id);
+            Assert.Equal(new DateTimeOffset(2026, 1, 9, 0, 0, 0, TimeSpan.Zero), Named<DatePicker>(window, "DeliveryDatePicker").SelectedDate);
+            Assert.Equal((1, 0, 1), (Named<ComboBox>(window, "AdressComboBox").SelectedIndex, Named<ComboBox>(window, "UserComboBox").SelectedIndex, Named<ComboBox>(window, "OrderTypeComboBox").SelectedIndex));
+
+            Named<TextBox>(window, "CodeTextBox").Text = "7001";
+            InLine<NumericUpDown>(window, 1).Value = 5;
+            Click(InLine<Button>(window, 2));
+            Named<ComboBox>(window, "ProductComboBox").SelectedIndex = 2;
+            Click(window, "+");
+            Click(window, "Создать");
+
+            var saved = new DemoBicycleContext().Orders.Include(x => x.OrderProducts).Single(x => x.Id == id);
+            Assert.Equal((7001, new DateOnly(2026, 1, 2), 2), (saved.Code, saved.OrderDate, saved.OrderTypeId));
+            Assert.Equal(new[] { (1, 5), (3, 1) }, saved.OrderProducts.OrderBy(x => x.ProductId).Select(x => (x.ProductId, x.Amount)));
+            Assert.Equal(7001, Listed(menu).Single(x => x.Id == id).Code);
+            Assert.False(window.IsVisible);
+        }
+        finally
+        {
+            Remove(id);
+        }
+    }
+
+    [AvaloniaFact]
+    public void DeleteRemovesTheOrderWithItsLines()
+    {
+        var id = MakeOrder((1, 1), (3, 2));
+        try
+        {
+            var menu = ShowMenu();
+            var window = Open(menu, id);
+            Click(window, "Удалить");
+
+            var context = new DemoBicycleContext();
+            Assert.False(context.Orders.Any(x => x.Id == id));
+            Assert.False(context.OrderProducts.Any(x => x.OrderId == id));
+            Assert.DoesNotContain(Listed(menu), x => x.Id == id);
+            Assert.False(window.IsVisible);
+        }
+        finally
+        {
+            Remove(id);
+        }
     }
 }
