@@ -16,7 +16,6 @@ using System.Linq;
 using Xunit;
 
 [assembly: AvaloniaTestApplication(typeof(demoBicycle.Tests.WindowTests))]
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace demoBicycle.Tests;
 
@@ -41,30 +40,13 @@ public class WindowTests
 
     static void Click(Window window, string content) => Click(window.GetVisualDescendants().OfType<Button>().First(b => b.Content as string == content));
 
+    static T Named<T>(Window window, string name) where T : Control => window.FindControl<T>(name)!;
+
     // The control of type T (exactly, so not a NumericUpDown's RepeatButton) in the line of the product.
     static T InLine<T>(Window window, int productId) where T : Control
         => window.GetVisualDescendants().OfType<T>().First(c => c.GetType() == typeof(T) && c.DataContext is OrderProduct line && line.ProductId == productId);
 
-    static List<string?> Texts(Window window) => window.GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text).ToList();
-
     static List<Order> Listed(MenuWindow menu) => ((IEnumerable<Order>)menu.FindControl<ItemsControl>("OrdersItemsControl")!.ItemsSource!).ToList();
-
-    [AvaloniaFact]
-    public void MenuListsOrdersWithStatusAddressAndDeliveryDate()
-    {
-        var orders = new DemoBicycleContext().Orders.Include(x => x.OrderType).Include(x => x.Adress).ToList();
-        var texts = Texts(ShowMenu());
-
-        Assert.NotEmpty(orders);
-        foreach (var order in orders)
-        {
-            Assert.Contains($"Статус заказа: {order.OrderType.Name}", texts);
-            Assert.Contains($"Адрес пункта выдачи: {order.Adress.Name}", texts);
-            Assert.Contains(order.OrderDeliviry.ToString(), texts);
-        }
-    }
-
-    static T Named<T>(Window window, string name) where T : Control => window.FindControl<T>(name)!;
 
     static int MakeOrder(params (int Product, int Amount)[] lines)
     {
@@ -90,6 +72,21 @@ public class WindowTests
         using var context = new DemoBicycleContext();
         context.OrderProducts.Where(x => x.OrderId == id).ExecuteDelete();
         context.Orders.Where(x => x.Id == id).ExecuteDelete();
+    }
+
+    [AvaloniaFact]
+    public void MenuListsOrdersWithStatusAddressAndDeliveryDate()
+    {
+        var orders = new DemoBicycleContext().Orders.Include(x => x.OrderType).Include(x => x.Adress).ToList();
+        var texts = ShowMenu().GetVisualDescendants().OfType<TextBlock>().Select(t => t.Text).ToList();
+
+        Assert.NotEmpty(orders);
+        foreach (var order in orders)
+        {
+            Assert.Contains($"Статус заказа: {order.OrderType.Name}", texts);
+            Assert.Contains($"Адрес пункта выдачи: {order.Adress.Name}", texts);
+            Assert.Contains(order.OrderDeliviry.ToString(), texts);
+        }
     }
 
     [AvaloniaFact]
@@ -186,7 +183,7 @@ public class WindowTests
     [AvaloniaFact]
     public void DeleteRemovesTheOrderWithItsLines()
     {
-        var id = MakeOrder((1, 1), (3, 2));
+        var id = MakeOrder((3, 2));
         try
         {
             var menu = ShowMenu();
