@@ -51,7 +51,9 @@ public class WindowTests
     static int MakeOrder(params (int Product, int Amount)[] lines)
     {
         using var context = new DemoBicycleContext();
-        var order = new Order { OrderDate = new DateOnly(2026, 1, 2), OrderDeliviry = new DateOnly(2026, 1, 9), AdressId = 2, UserId = 1, Code = 7000, OrderTypeId = 2 };
+        // Its address, user and status get id 10, after a gap in the ids.
+        var order = new Order { OrderDate = new DateOnly(2026, 1, 2), OrderDeliviry = new DateOnly(2026, 1, 9), Code = 7000,
+            Adress = new Adress { Id = 10, Name = "Gap" }, User = new User { Id = 10, Name = "Gap" }, OrderType = new OrderType { Id = 10, Name = "Gap" } };
         foreach (var line in lines)
             order.OrderProducts.Add(new OrderProduct { ProductId = line.Product, Amount = line.Amount });
         context.Orders.Add(order);
@@ -72,6 +74,9 @@ public class WindowTests
         using var context = new DemoBicycleContext();
         context.OrderProducts.Where(x => x.OrderId == id).ExecuteDelete();
         context.Orders.Where(x => x.Id == id).ExecuteDelete();
+        context.Adresses.Where(x => x.Id == 10).ExecuteDelete();
+        context.Users.Where(x => x.Id == 10).ExecuteDelete();
+        context.OrderTypes.Where(x => x.Id == 10).ExecuteDelete();
     }
 
     [AvaloniaFact]
@@ -98,10 +103,15 @@ public class WindowTests
         var today = DateOnly.FromDateTime(DateTime.Now);
         Assert.Equal(today, DateOnly.FromDateTime(Named<DatePicker>(window, "OrderDatePicker").SelectedDate!.Value.DateTime));
         Assert.Equal(today, DateOnly.FromDateTime(Named<DatePicker>(window, "DeliveryDatePicker").SelectedDate!.Value.DateTime));
+        Click(window, "Создать");
+        Assert.True(window.IsVisible);
 
         Named<ComboBox>(window, "AdressComboBox").SelectedIndex = 1;
         Named<ComboBox>(window, "UserComboBox").SelectedIndex = 1;
         Named<ComboBox>(window, "OrderTypeComboBox").SelectedIndex = 0;
+        Named<TextBox>(window, "CodeTextBox").Text = "90x1";
+        Click(window, "Создать");
+        Assert.True(window.IsVisible);
         Named<TextBox>(window, "CodeTextBox").Text = "9001";
         Named<ComboBox>(window, "ProductComboBox").SelectedIndex = 0;
         Click(window, "+");
@@ -159,7 +169,7 @@ public class WindowTests
             var menu = ShowMenu();
             var window = Open(menu, id);
             Assert.Equal(new DateTimeOffset(2026, 1, 9, 0, 0, 0, TimeSpan.Zero), Named<DatePicker>(window, "DeliveryDatePicker").SelectedDate);
-            Assert.Equal((1, 0, 1), (Named<ComboBox>(window, "AdressComboBox").SelectedIndex, Named<ComboBox>(window, "UserComboBox").SelectedIndex, Named<ComboBox>(window, "OrderTypeComboBox").SelectedIndex));
+            Assert.Equal((2, 2, 2), (Named<ComboBox>(window, "AdressComboBox").SelectedIndex, Named<ComboBox>(window, "UserComboBox").SelectedIndex, Named<ComboBox>(window, "OrderTypeComboBox").SelectedIndex));
 
             Named<TextBox>(window, "CodeTextBox").Text = "7001";
             InLine<NumericUpDown>(window, 1).Value = 5;
@@ -169,7 +179,7 @@ public class WindowTests
             Click(window, "Создать");
 
             var saved = new DemoBicycleContext().Orders.Include(x => x.OrderProducts).Single(x => x.Id == id);
-            Assert.Equal((7001, new DateOnly(2026, 1, 2), 2), (saved.Code, saved.OrderDate, saved.OrderTypeId));
+            Assert.Equal((7001, new DateOnly(2026, 1, 2), 10, 10, 10), (saved.Code, saved.OrderDate, saved.AdressId, saved.UserId, saved.OrderTypeId));
             Assert.Equal(new[] { (1, 5), (3, 1) }, saved.OrderProducts.OrderBy(x => x.ProductId).Select(x => (x.ProductId, x.Amount)));
             Assert.Equal(7001, Listed(menu).Single(x => x.Id == id).Code);
             Assert.False(window.IsVisible);

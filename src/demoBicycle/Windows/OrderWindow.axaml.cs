@@ -34,10 +34,10 @@ public partial class OrderWindow : Window
 
         OrderDatePicker.SelectedDate = new DateTimeOffset(this.order.OrderDate, TimeOnly.MinValue, TimeSpan.Zero);
         DeliveryDatePicker.SelectedDate = new DateTimeOffset(this.order.OrderDeliviry, TimeOnly.MinValue, TimeSpan.Zero);
-        AdressComboBox.SelectedIndex = this.order.AdressId - 1;
-        UserComboBox.SelectedIndex = this.order.UserId - 1;
+        AdressComboBox.SelectedItem = AdressComboBox.Items.OfType<Adress>().FirstOrDefault(x => x.Id == this.order.AdressId);
+        UserComboBox.SelectedItem = UserComboBox.Items.OfType<User>().FirstOrDefault(x => x.Id == this.order.UserId);
         CodeTextBox.Text = Convert.ToString(this.order.Code);
-        OrderTypeComboBox.SelectedIndex = this.order.OrderTypeId - 1;
+        OrderTypeComboBox.SelectedItem = OrderTypeComboBox.Items.OfType<OrderType>().FirstOrDefault(x => x.Id == this.order.OrderTypeId);
         var productOrders = context.OrderProducts.Include(x => x.Product).Where(x => x.OrderId == this.order.Id);
         foreach (var item in productOrders)
         {
@@ -64,6 +64,12 @@ public partial class OrderWindow : Window
 
     private void Button_Click_1(object? sender, Avalonia.Interactivity.RoutedEventArgs e)
     {
+        // Без адреса, пользователя или статуса, или с нечисловым кодом заказ не сохраняется; нетронутый код (null) Convert.ToInt32 читает как 0
+        if (AdressComboBox.SelectedItem == null || UserComboBox.SelectedItem == null || OrderTypeComboBox.SelectedItem == null
+            || (CodeTextBox.Text != null && !int.TryParse(CodeTextBox.Text, out _)))
+        {
+            return;
+        }
         order.OrderDate = DateOnly.FromDateTime(OrderDatePicker.SelectedDate.Value.DateTime);
         order.OrderDeliviry = DateOnly.FromDateTime(DeliveryDatePicker.SelectedDate.Value.DateTime);
         order.AdressId = (AdressComboBox.SelectedItem as Adress).Id;
