@@ -114,7 +114,7 @@ public partial class OrderWindow : Window
     {
         var selectedProduct = ProductComboBox.SelectedItem as Product;
 
-        if (selectedProduct != null && selectedProduct != null)
+        if (selectedProduct != null)
         {
             // Проверяем, есть ли уже такой продукт в OrderProduct
             if (products.Any(x => x.ProductId == selectedProduct.Id))
@@ -124,8 +124,8 @@ public partial class OrderWindow : Window
 
             var newOrderProduct = new OrderProduct
             {
-                Product = ProductComboBox.SelectedItem as Product,
-                ProductId = (ProductComboBox.SelectedItem as Product).Id,
+                Product = selectedProduct,
+                ProductId = selectedProduct.Id,
                 Amount = 1,
             };
 
